@@ -25,6 +25,8 @@ public static class Host
 
     static Host()
     {
+        // The server's socket callbacks run on the thread pool; no waiting for it to grow.
+        ThreadPool.SetMinThreads(16, 16);
         File.Delete(settings);
         Scene.Load(0);
         defaults = File.ReadAllText(settings);
@@ -103,6 +105,7 @@ public class Player
 
     public Player(string name, int port)
     {
+        client.NoDelay = true;
         client.Connect("127.0.0.1", port);
         Host.players.Add(this);
         Wait("You are succesfully connected to the server.");
@@ -151,6 +154,7 @@ public class Operator : IDisposable
 {
     readonly Process process;
     readonly StringBuilder output = new StringBuilder();
+    int read;
 
     public Operator()
     {
@@ -180,16 +184,23 @@ public class Operator : IDisposable
     }
 
     /// <summary>
-    /// Says `show` until the output holds `text`.
+    /// Says `show` until the output after the last text shown holds `text`.
     /// </summary>
     public void Shows(string text)
     {
-        for (int i = 0; i < 100 && !Has(text); i++)
+        for (int i = 0; i < 100 && Find(text) < 0; i++)
         {
             Say("show");
             Thread.Sleep(100);
         }
-        Assert.True(Has(text), output.ToString());
+        Assert.True(Find(text) >= 0, output.ToString());
+        read = Find(text) + text.Length;
+    }
+
+    int Find(string text)
+    {
+        lock (output)
+            return output.ToString().IndexOf(text, read);
     }
 
     public void Dispose() => process.Kill();

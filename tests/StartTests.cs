@@ -52,6 +52,10 @@ public class StartTests
         host.Shows("Server Port");
         Player alice = new Player("alice", port);
         host.Shows("Player (alice) connected!");
+        Player leaving = new Player("carol", port);
+        host.Shows("Player (alice) connected!\nPlayer (carol) connected!");
+        leaving.client.Close();
+        host.Shows("PlayersFound: Player (alice) connected!\n\n");
         host.Say("click StartGame");
         Thread.Sleep(500);
         Assert.False(alice.Has("startedat"));
