@@ -35,6 +35,11 @@ public class CameraManager : MonoBehaviour
             camera1.gameObject.SetActive(true);
             camera2.gameObject.SetActive(false);
             currentCamera = camera1;
+            TankCanvasManager[] canvases = FindObjectsOfType<TankCanvasManager>();
+            for (int i = 0; i < canvases.Length; i++)
+            {
+                canvases[i].ChangeToTopView();
+            }
 
         }
         if (Input.GetKeyDown(KeyCode.F2))
@@ -44,6 +49,11 @@ public class CameraManager : MonoBehaviour
             currentCamera = camera2;
             // Each F2 press also advances the tank camera to the next tank in its cycle.
             camera2.gameObject.GetComponent<TankCamera>().ChangeView();
+            TankCanvasManager[] canvases = FindObjectsOfType<TankCanvasManager>();
+            for (int i = 0; i < canvases.Length; i++)
+            {
+                canvases[i].ChangeToPlayerView();
+            }
         }
     }
 }

@@ -160,9 +160,9 @@ public class GameManager : MonoBehaviour
         bool someoneHasFuelAmmo = false;
         for (int i = 0; i < tanks.Count; i++)
         {
-            // Destroyed tanks are not removed from the list, and this loop does not skip null
-            // entries as the next one does.
-            if (tanks[i].fuel > 0 || tanks[i].ammo > 0)
+            // Destroyed tanks are not removed from the list, so null entries are skipped here as
+            // in the next loop.
+            if (tanks[i] != null && (tanks[i].fuel > 0 || tanks[i].ammo > 0))
             {
                 someoneHasFuelAmmo = true;
             }

@@ -24,10 +24,16 @@ public class TankCanvasManager : MonoBehaviour
 
     public void ChangeToTopView()
     {
+        canvasTop.canvasObject.SetActive(true);
+        canvasPlayer.canvasObject.SetActive(false);
+        currentCanvas = canvasTop;
     }
 
     public void ChangeToPlayerView()
     {
+        canvasPlayer.canvasObject.SetActive(true);
+        canvasTop.canvasObject.SetActive(false);
+        currentCanvas = canvasPlayer;
     }
 
     private void Start()

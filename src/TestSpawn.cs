@@ -12,6 +12,7 @@ public class TestSpawn : MonoBehaviour
     {
         for (int i = 0; i < howMany; i++)
         {
+            Instantiate(tankPrefab, new Vector3(Random.Range(5f, 115f), 0, Random.Range(5f, 115f)), tankPrefab.transform.rotation);
         }
     }
 

@@ -178,8 +178,8 @@ public class UIManager : MonoBehaviour
         {
             if(i < scoreText.Length)
             {
-                // The rank shown starts at 0.
-                scoreText[i].text = i.ToString() + " - " + playerScores[i].name + "\n" + "\t" + "(" +  playerScores[i].score.ToString() + " Pontos)";
+                // The rank shown starts at 1.
+                scoreText[i].text = (i + 1).ToString() + " - " + playerScores[i].name + "\n" + "\t" + "(" +  playerScores[i].score.ToString() + " Pontos)";
             }
         }
     }
