@@ -26,13 +26,14 @@ public static class Program
 
         System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
         double last = 0;
+        // Each frame runs before the lines that came during it, so the first lines find the scene started.
         while (true)
         {
-            while (lines.TryDequeue(out string line))
-                Operate(line);
             double now = clock.Elapsed.TotalSeconds;
             Engine.Frame((float)(now - last));
             last = now;
+            while (lines.TryDequeue(out string line))
+                Operate(line);
             Thread.Sleep(15);
         }
     }

@@ -19,6 +19,9 @@ public class Client
 
     public void StartClient()
     {
+        // Cleared before the first read, since a peer that has already left closes the client
+        // in that read.
+        closing = false;
         socket.BeginReceive(
                             buffer,
                             0,
@@ -27,8 +30,6 @@ public class Client
                             new AsyncCallback(ReceiveCallback),
                             socket
                 );
-
-        closing = false;
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 using UnityEngine;
 
 /// <summary>
@@ -15,14 +16,17 @@ public class GameManager : MonoBehaviour
     public List<TankManager> tanks;
 
 
-    private bool messageJustReceived;
-    private bool clientDisconnected;
+    // Socket threads queue each arrival and each leave, so none is lost before the next Update.
+    private ConcurrentQueue<KeyValuePair<int, string>> messagesReceived = new ConcurrentQueue<KeyValuePair<int, string>>();
+    private ConcurrentQueue<int> clientsDisconnected = new ConcurrentQueue<int>();
     [HideInInspector]
     public bool gameRunning;
 
     private int clientIndex;
     private int clientDisconnectedIndex;
     private string clientMsg;
+    // Text after a client's last ';' waits for the rest of its command.
+    private string[] unfinishedMsg = new string[ServerTCP.MAX_PLAYERS];
 
     public static GameManager Instance
     {
@@ -36,9 +40,6 @@ public class GameManager : MonoBehaviour
     {
         instance = this;
         gameRunning = false;
-
-        messageJustReceived = false;
-        clientDisconnected = false;
 
         tanks = new List<TankManager>();
     }
@@ -89,30 +90,28 @@ public class GameManager : MonoBehaviour
 
     public void MessageFromClient(int index, string msg)
     {
-        // Only one pending message is held; a second arrival before the next Update overwrites the
-        // first.
-        clientIndex = index;
-        clientMsg = msg;
-        messageJustReceived = true;
+        messagesReceived.Enqueue(new KeyValuePair<int, string>(index, msg));
     }
 
     public void ClientDisconnected(int index)
     {
-        clientDisconnectedIndex = index;
-        clientDisconnected = true;
+        clientsDisconnected.Enqueue(index);
     }
 
     private void Update()
     {
         if (gameRunning)
             EndGameCheck();
-        if (messageJustReceived)
+        KeyValuePair<int, string> received;
+        while (messagesReceived.TryDequeue(out received))
         {
-            messageJustReceived = false;
-            // One packet may carry several commands separated by ';', each with '|' separated
-            // fields.
-            string[] lines = clientMsg.Split(';');
-            for (int i = 0; i < lines.Length; i++)
+            clientIndex = received.Key;
+            clientMsg = received.Value;
+            // One packet may carry several commands ended by ';', or part of one, each with '|'
+            // separated fields.
+            string[] lines = (unfinishedMsg[clientIndex] + clientMsg).Split(';');
+            unfinishedMsg[clientIndex] = lines[lines.Length - 1];
+            for (int i = 0; i < lines.Length - 1; i++)
             {
                 if (lines[i] != "")
                 {
@@ -141,9 +140,8 @@ public class GameManager : MonoBehaviour
                 }
             }
         }
-        if (clientDisconnected)
+        while (clientsDisconnected.TryDequeue(out clientDisconnectedIndex))
         {
-            clientDisconnected = false;
             TankManager[] tankList = FindObjectsOfType<TankManager>();
             for (int j = 0; j < tankList.Length; j++)
             {

@@ -47,7 +47,7 @@ public class ServerTCP : MonoBehaviour
     /// <summary>
     /// Runs on a thread-pool thread. Accepting is re-armed first so later connections queue while
     /// this one is placed in the first slot with a null socket. Closed clients keep their socket,
-    /// so their slots are not reused.
+    /// so their slots are not reused, and a connection that finds no slot is closed.
     /// </summary>
     private static void AcceptCallback(IAsyncResult ar)
     {
@@ -57,28 +57,33 @@ public class ServerTCP : MonoBehaviour
 
 
 
-        for (int i = 0; i < MAX_PLAYERS; i++)
+        // Two callbacks can run at once; the lock keeps them from taking the same slot.
+        lock (clients)
         {
-            if (clients[i].socket == null)
+            for (int i = 0; i < MAX_PLAYERS; i++)
             {
-                clients[i].socket = socket;
-                clients[i].index = i;
-                clients[i].ip = socket.RemoteEndPoint.ToString();
-                clients[i].name = clients[i].ip;
+                if (clients[i].socket == null)
+                {
+                    clients[i].socket = socket;
+                    clients[i].index = i;
+                    clients[i].ip = socket.RemoteEndPoint.ToString();
+                    clients[i].name = clients[i].ip;
 
-                clients[i].StartClient();
+                    clients[i].StartClient();
 
-                Debug.Log("Connection from " + clients[i].ip + " received");
+                    Debug.Log("Connection from " + clients[i].ip + " received");
 
-                ServerTCP.SendDataTo(i, Encoding.UTF8.GetBytes("You are succesfully connected to the server."));
+                    ServerTCP.SendDataTo(i, Encoding.UTF8.GetBytes("You are succesfully connected to the server."));
 
-                return;
+                    return;
+                }
             }
         }
 
 
 
-
+        // With every slot taken the connection is refused.
+        socket.Close();
     }
 
     /// <summary>

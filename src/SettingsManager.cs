@@ -63,8 +63,10 @@ public class SettingsManager : MonoBehaviour
                 lines[i] = lines[i].Replace(" ", string.Empty);
 
                 string[] splitIndex = lines[i].Split('=');
-                // Lines without exactly one '=' are skipped; unknown keys are ignored.
-                if (splitIndex.Length == 2)
+                float number;
+                // Lines without exactly one '=', or whose value is not a number, are skipped so the
+                // default stays; unknown keys are ignored.
+                if (splitIndex.Length == 2 && float.TryParse(splitIndex[1], out number))
                 {
                     if (splitIndex[0] == "tankInitialLife")
                         float.TryParse(splitIndex[1], out tankInitialLife);

@@ -68,7 +68,7 @@ public class TankFireProjectile : MonoBehaviour
                     Instantiate(hitExplosion, new Vector3(hitDestination.x - 1f, 1.2f, hitDestination.z), hitExplosion.transform.rotation);
                     Instantiate(hitExplosion, new Vector3(hitDestination.x + 1f, 1.2f, hitDestination.z), hitExplosion.transform.rotation);
                     Instantiate(hitExplosion, new Vector3(hitDestination.x, 1.2f, hitDestination.z + 1f), hitExplosion.transform.rotation);
-                    Instantiate(hitExplosion, new Vector3(hitDestination.x, 1.2f, hitDestination.z + 1f), hitExplosion.transform.rotation);
+                    Instantiate(hitExplosion, new Vector3(hitDestination.x, 1.2f, hitDestination.z - 1f), hitExplosion.transform.rotation);
 
                     for (int j = 0; j < 5; j++)
                     {

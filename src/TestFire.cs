@@ -11,8 +11,9 @@ public class TestFire : MonoBehaviour
         {
             TankManager[] tanks = FindObjectsOfType<TankManager>();
 
-
-            tanks[Random.Range(0, tanks.Length)].Fire(new Vector3(60, 0, 60));
+            // With no tank on the map nothing fires.
+            if (tanks.Length > 0)
+                tanks[Random.Range(0, tanks.Length)].Fire(new Vector3(60, 0, 60));
         }
     }
 }

@@ -204,8 +204,8 @@ public class UIManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Needs StartGame to have run so playerScores has entries. The winner is the top entry after
-    /// sorting.
+    /// Needs StartGame to have run so playerScores has entries. The top entry after sorting is named
+    /// as the winner, or under a draw when isTied.
     /// </summary>
     public void EndGame(bool isTied)
     {
@@ -233,7 +233,7 @@ public class UIManager : MonoBehaviour
         playerScores.Sort((x, y) => x.score.CompareTo(y.score));
         playerScores.Reverse();
 
-        endGameWinner.text = "Ganhador:" + "\n" + playerScores[0].name + " (" + playerScores[0].score.ToString() + " Pontos)";
+        endGameWinner.text = (isTied ? "Empate:" : "Ganhador:") + "\n" + playerScores[0].name + " (" + playerScores[0].score.ToString() + " Pontos)";
     }
 
     /// <summary>

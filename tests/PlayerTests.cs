@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.AI;
 using Xunit;
@@ -10,17 +11,20 @@ using Xunit;
 public class PlayerTests
 {
     [Fact]
-    public void NamesAreCutTo16AndALeavingPlayerLosesItsTank()
+    public void NamesAreCutTo16AndPlayersLeavingTogetherLoseTheirTanks()
     {
         Host.Load();
         Player bob = Host.Join("bob")[0];
         Player leaving = new Player("abcdefghijklmnopqrstuvwxyz", Host.port);
         int index = leaving.index;
         Host.Until(() => ServerTCP.clients[index].name == "abcdefghijklmnop");
+        Player carol = Host.Join("carol")[0];
         UIManager.Instance.StartGame();
-        TankManager tank = leaving.tank;
+        TankManager tank = leaving.tank, other = carol.tank;
         leaving.client.Close();
-        Host.Until(() => tank == null);
+        carol.client.Close();
+        Thread.Sleep(200);
+        Host.Until(() => tank == null && other == null);
         Assert.True(ServerTCP.clients[index].closing);
         Assert.Single(UnityEngine.Object.FindObjectsOfType<TankManager>());
     }
@@ -117,6 +121,7 @@ public class PlayerTests
     {
         Host.Load(0, "tankInitialAmmo = 1", "shotSpeed = 1000", "shotDamageRadius = 500");
         Player[] players = Host.Match("alice", "bob");
+        Host.Play(0.1f);
         Consumable crate = UnityEngine.Object.FindObjectsOfType<Consumable>().First(c => c.ammo);
         players[0].Send("fire|" + crate.transform.position.x + "|0|" + crate.transform.position.z);
         Assert.Equal("damagetaken|10", players[1].Wait("damagetaken|"));
@@ -126,10 +131,11 @@ public class PlayerTests
     }
 
     [Fact]
-    public void StatusAndRemedioAnswerAndMalformedCommandsAreIgnored()
+    public void StatusAndRemedioAnswerMalformedCommandsAreIgnoredAndNoCommandIsLost()
     {
         Host.Load(0, "tankInitialAmmo = 3", "tankFuelConsumptionPerSecond = 0");
-        Player alice = Host.Match("alice", "bob")[0];
+        Player[] players = Host.Match("alice", "bob");
+        Player alice = players[0];
         Vector3 at = alice.tank.transform.position;
         alice.Send("move|x|0|1;fire|1|2;status|now;bogus;status");
         Assert.Equal("status|" + alice.index + "|100|500|3|" + at.x + "|" + at.y + "|" + at.z, alice.Wait("status|"));
@@ -138,6 +144,18 @@ public class PlayerTests
         Host.Play(1);
         Assert.Equal(at, alice.tank.transform.position);
         Assert.Equal(3, alice.tank.ammo);
+
+        // Two players' commands within one frame, and one command in two reads.
+        alice.Send("status");
+        players[1].Send("status");
+        Thread.Sleep(200);
+        players[1].Wait("status|" + players[1].index + "|");
+        alice.Wait("status|" + alice.index + "|");
+        alice.client.GetStream().Write(System.Text.Encoding.UTF8.GetBytes("move|60|0"));
+        Thread.Sleep(200);
+        Host.Play(0.1f);
+        alice.Send("|60");
+        Host.Until(() => Vector3.Distance(alice.tank.transform.position, at) > 1);
     }
 
     [Fact]
@@ -187,19 +205,18 @@ public class PlayerTests
 
         Drive(alice, c => c.fuel, "yougotfuel");
         Assert.Equal(500, alice.tank.fuel);
-        Consumable taken = Drive(alice, c => c.ammo, "yougotammo");
+        Drive(alice, c => c.ammo, "yougotammo");
         Assert.Equal(10, alice.tank.ammo);
         Drive(alice, c => c.mine, "youhitamine");
         alice.Wait("damagetaken|20");
-        Host.Until(() => taken == null);
         Host.Until(() => UnityEngine.Object.FindObjectsOfType<Consumable>().Count(c => c.ammo) == 3);
     }
 
-    static Consumable Drive(Player player, Func<Consumable, bool> kind, string told)
+    static void Drive(Player player, Func<Consumable, bool> kind, string told)
     {
         Consumable crate = UnityEngine.Object.FindObjectsOfType<Consumable>().First(kind);
         player.Send("move|" + crate.transform.position.x + "|0|" + crate.transform.position.z);
         player.Wait(told);
-        return crate;
+        Host.Until(() => crate == null);
     }
 }

@@ -82,6 +82,7 @@ public class ScreenTests
         Host.Until(() => left == null);
         Host.Until(() => UIManager.Instance.endGame.activeSelf);
         Assert.False(GameManager.Instance.gameRunning);
+        Assert.StartsWith("Empate:\n", UIManager.Instance.endGameWinner.text);
     }
 
     [Fact]

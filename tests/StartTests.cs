@@ -50,6 +50,7 @@ public class StartTests
         host.Say("type portField " + port);
         host.Say("click StartServer");
         host.Shows("Server Port");
+        new System.Net.Sockets.TcpClient("127.0.0.1", port).Close();
         Player alice = new Player("alice", port);
         host.Shows("Player (alice) connected!");
         Player leaving = new Player("carol", port);
