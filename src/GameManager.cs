@@ -54,9 +54,9 @@ public class GameManager : MonoBehaviour
             positions.Add(new Vector3(115, 0, 5 + z));
         }
 
-        // Scans a fixed 100 client slots; more than 50 live clients would empty the list and
+        // Scans every client slot; more than 50 live clients would empty the list and
         // Random.Range(0, 0) would index out of range.
-        for (int i = 0; i < 100; i++)
+        for (int i = 0; i < ServerTCP.MAX_PLAYERS; i++)
         {
             if (ServerTCP.clients[i].socket != null && !ServerTCP.clients[i].closing)
             {

@@ -24,7 +24,7 @@ public class ServerTCP : MonoBehaviour
     /// <summary>
     /// Sized to match MAX_PLAYERS.
     /// </summary>
-    public static Client[] clients = new Client[100];
+    public static Client[] clients = new Client[MAX_PLAYERS];
 
     /// <summary>
     /// Call once. Every slot gets an empty Client before accepting, so later code can read .socket
