@@ -50,11 +50,11 @@ public class ConsumableManager : MonoBehaviour
         }
         for (int i = 0; i < maxFuelCrates; i++)
         {
-            GameObject g = Instantiate(fuelPrefab, new Vector3(Random.Range(10f, 110f), 0, Random.Range(10f, 110f)), fuelPrefab.transform.rotation);
+            Instantiate(fuelPrefab, new Vector3(Random.Range(10f, 110f), 0, Random.Range(10f, 110f)), fuelPrefab.transform.rotation);
         }
         for (int i = 0; i < maxMineCrates; i++)
         {
-            GameObject g = Instantiate(minePrefab, new Vector3(Random.Range(10f, 110f), 0, Random.Range(10f, 110f)), minePrefab.transform.rotation);
+            Instantiate(minePrefab, new Vector3(Random.Range(10f, 110f), 0, Random.Range(10f, 110f)), minePrefab.transform.rotation);
         }
     }
 

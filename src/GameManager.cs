@@ -61,7 +61,7 @@ public class GameManager : MonoBehaviour
             if (ServerTCP.clients[i].socket != null && !ServerTCP.clients[i].closing)
             {
                 int chosenPosition = Random.Range(0, positions.Count);
-                Vector3 chosenPos = new Vector3(positions[chosenPosition].x, positions[chosenPosition].y, positions[chosenPosition].z);
+                Vector3 chosenPos = positions[chosenPosition];
                 TankManager t = Instantiate(tankPrefab, positions[chosenPosition], tankPrefab.transform.rotation);
                 // Removing the used point keeps two tanks from sharing a spawn.
                 positions.RemoveAt(chosenPosition);
@@ -223,8 +223,6 @@ public class GameManager : MonoBehaviour
         // MOVE
         if (splitMessage.Length >= 4 && splitMessage[0] == "move")
         {
-            Vector3 movePos = new Vector3(0, 0, 0);
-
             float posX = 0, posY = 0, posZ = 0;
             bool sucessoX = float.TryParse(splitMessage[1], out posX);
             bool sucessoY = float.TryParse(splitMessage[2], out posY);
@@ -244,7 +242,7 @@ public class GameManager : MonoBehaviour
                     posZ = 120;
 
 
-                movePos = new Vector3(posX, posY, posZ);
+                Vector3 movePos = new Vector3(posX, posY, posZ);
 
                 whichTank.Move(movePos);
             }
@@ -252,8 +250,6 @@ public class GameManager : MonoBehaviour
         // FIRE
         else if (splitMessage.Length >= 4 && splitMessage[0] == "fire")
         {
-            Vector3 firePos = new Vector3(0, 0, 0);
-
             float posX = 0, posY = 0, posZ = 0;
             bool sucessoX = float.TryParse(splitMessage[1], out posX);
             bool sucessoY = float.TryParse(splitMessage[2], out posY);
@@ -272,16 +268,15 @@ public class GameManager : MonoBehaviour
                     posZ = 120;
 
 
-                firePos = new Vector3(posX, posY, posZ);
+                Vector3 firePos = new Vector3(posX, posY, posZ);
 
                 whichTank.Fire(firePos);
             }
         }
         else if (splitMessage.Length == 1 && splitMessage[0] == "status")
         {
-            string statusMessage = "";
             // Example reply: "status|3|80|420|5|12.5|0|30".
-            statusMessage = "status|" + whichTank.tank.index.ToString() + "|" + whichTank.life.ToString() + "|" + whichTank.fuel.ToString() + "|" + whichTank.ammo.ToString();
+            string statusMessage = "status|" + whichTank.tank.index.ToString() + "|" + whichTank.life.ToString() + "|" + whichTank.fuel.ToString() + "|" + whichTank.ammo.ToString();
             statusMessage += "|" + whichTank.gameObject.transform.position.x;
             statusMessage += "|" + whichTank.gameObject.transform.position.y;
             statusMessage += "|" + whichTank.gameObject.transform.position.z;

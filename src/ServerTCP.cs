@@ -103,9 +103,7 @@ public class ServerTCP : MonoBehaviour
     /// </summary>
     public static void SendMessageToClient(string msg, int clientIndex)
     {
-        byte[] message = new byte[1024];
-
-        message = Encoding.UTF8.GetBytes(msg + ";");
+        byte[] message = Encoding.UTF8.GetBytes(msg + ";");
 
         if (clientIndex == -1)
         {

@@ -46,10 +46,9 @@ public class TankFireProjectile : MonoBehaviour
             {
                 Debug.Log("Tiro achou alguém, dando dano!");
                 tanks[i].TakeDamage(SettingsManager.shotDamage, whoShotIndex);
-                string hitMessage = "";
                 // Example: hitting tank 2 at (40, 0, 60) sends "youhavehitenemy2at|40|0|60"; the
                 // index sits before "at" with no separator.
-                hitMessage = "youhavehitenemy" + tanks[i].tank.index.ToString() + "at|" + tanks[i].gameObject.transform.position.x.ToString() + 
+                string hitMessage = "youhavehitenemy" + tanks[i].tank.index.ToString() + "at|" + tanks[i].gameObject.transform.position.x.ToString() + 
                                                 "|" + tanks[i].gameObject.transform.position.y.ToString() + 
                                                 "|" + tanks[i].gameObject.transform.position.z.ToString();
                 GameManager.Instance.MessageToClient(whoShotIndex, hitMessage);
@@ -84,8 +83,7 @@ public class TankFireProjectile : MonoBehaviour
                         {
                             Debug.Log("Tiro achou alguém, dando dano!");
                             tanks2[j].TakeDamage(SettingsManager.ammoCrateDamageWhenExploded, whoShotIndex);
-                            string hitMessage = "";
-                            hitMessage = "youhavehitenemy" + tanks2[j].tank.index.ToString() + "at|" + tanks2[j].gameObject.transform.position.x.ToString() +
+                            string hitMessage = "youhavehitenemy" + tanks2[j].tank.index.ToString() + "at|" + tanks2[j].gameObject.transform.position.x.ToString() +
                                                             "|" + tanks2[j].gameObject.transform.position.y.ToString() +
                                                             "|" + tanks2[j].gameObject.transform.position.z.ToString();
                             GameManager.Instance.MessageToClient(whoShotIndex, hitMessage);

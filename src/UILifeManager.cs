@@ -56,9 +56,7 @@ public class UILifeManager : MonoBehaviour
             if (lifeBars[i] != null &&
                 lifeBars[i].tankReference != null)
             {
-                Vector3 heightFromGround = new Vector3(lifeBars[i].tankReference.gameObject.transform.position.x, lifeBars[i].tankReference.gameObject.transform.position.y, lifeBars[i].tankReference.gameObject.transform.position.z);
-
-                Vector3 screenPos = CameraManager.Instance.currentCamera.WorldToScreenPoint(heightFromGround);
+                Vector3 screenPos = CameraManager.Instance.currentCamera.WorldToScreenPoint(lifeBars[i].tankReference.gameObject.transform.position);
 
                 // Screen-pixel offsets from the tank's pivot: life is 12 up, fuel 6 up, name 30
                 // up, all 5 left.
