@@ -129,8 +129,8 @@ public class GameManager : MonoBehaviour
                         TankManager[] tankList = FindObjectsOfType<TankManager>();
                         for (int j = 0; j < tankList.Length; j++)
                         {
-                            // Tanks are matched by IP, so every tank from the same address
-                            // receives the command.
+                            // Tanks are matched by ip, which holds the address and the port,
+                            // so only this client's tank receives the command.
                             if (tankList[j].tank.ip == ServerTCP.clients[clientIndex].ip)
                             {
                                 AnalizeMessage(lines[i], tankList[j]);
